@@ -111,13 +111,13 @@ namespace WebParazzo.LayoutEngines
                 tridentWB.Height = height;
             }
 
-            Bitmap rTemp = new Bitmap(tridentWB.Width, tridentWB.Height);
-            tridentWB.DrawToBitmap(rTemp, new Rectangle(tridentWB.Location.X, tridentWB.Location.Y, tridentWB.Width, tridentWB.Height));
+            Bitmap image = new Bitmap(tridentWB.Width, tridentWB.Height);
+            tridentWB.DrawToBitmap(image, new Rectangle(tridentWB.Location.X, tridentWB.Location.Y, tridentWB.Width, tridentWB.Height));
 
             // Files are numbered from one, so the third link becomes 3.png.
             string fileString = Path.Combine(savePath, ((webPageLinksIndex + 1).ToString() + ".png"));
-            rTemp.Save(fileString, ImageFormat.Png);
-            rTemp.Dispose();
+            image.Save(fileString, ImageFormat.Png);
+            image.Dispose();
 
             webPageLinksIndex++;
 
